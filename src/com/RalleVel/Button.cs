@@ -66,6 +66,9 @@ namespace com.RalleVel
         [SerializeField, Visibility("HasScaleObject")] private float _scaleDuration = 0.1f;
         [SerializeField, Visibility("HasScaleObject")] private Vector2 _pressedScale = new Vector2(0.8f, 0.8f);
 
+        private bool HasTintGraphics { get { return _tintGraphics != null && _tintGraphics.Length > 0; } }
+        private bool HasScaleObject { get { return _scaleObject != null; } }
+
         private bool _pointerDown;
         private bool _pointerEnter;
         private bool _repeating;

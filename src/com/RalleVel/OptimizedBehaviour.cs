@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace com.RalleVel
+{
+    /// <summary>
+    /// Common base of the project's behaviours.
+    /// </summary>
+    public class OptimizedBehaviour : MonoBehaviour
+    {
+    }
+}
