@@ -241,16 +241,22 @@ public class GameTests
         Assert.Equal(16, Object.FindObjectsOfType<Character>().Length);
     }
 
+    // Puts a counting event in one of the button's event fields.
+    static Func<int> Counted(Button button, string field)
+    {
+        int calls = 0;
+        UnityEvent counting = new UnityEvent();
+        counting.AddListener(() => calls++);
+        Scenes.Set(button, field, counting);
+        return () => calls;
+    }
+
     static (Button, Func<int>) MenuButton(Button.ButtonMode mode)
     {
         SceneManager.LoadScene("MenuScene");
         Button button = GameObject.Find("Play").GetComponent<Button>();
-        int actions = 0;
-        UnityEvent action = new UnityEvent();
-        action.AddListener(() => actions++);
-        Scenes.Set(button, "_action", action);
         Scenes.Set(button, "_mode", mode);
-        return (button, () => actions);
+        return (button, Counted(button, "_action"));
     }
 
     [Fact]
@@ -293,16 +299,13 @@ public class GameTests
         button.OnPointerUp(null);
         Assert.Equal(1, actions());
 
-        int refused = 0;
-        UnityEvent noInteractable = new UnityEvent();
-        noInteractable.AddListener(() => refused++);
-        Scenes.Set(button, "_noInteractableAction", noInteractable);
+        Func<int> refused = Counted(button, "_noInteractableAction");
         button.Interactable = false;
         button.OnPointerDown(null);
         button.OnPointerUp(null);
         Host.Run(0.2f);
         Assert.Equal(1, actions());
-        Assert.Equal(1, refused);
+        Assert.Equal(1, refused());
         Assert.Equal(new Color(1f, 1f, 1f, 0.5f), button.gameObject.GetComponent<Image>().canvasRenderer.GetColor());
     }
 }
