@@ -57,13 +57,14 @@ public class CharacterSpawner : MonoBehaviour
 
     public void EndGame()
     {
-        if (_spawnCoroutine != null)
-        {
-            Timing.KillCoroutines(_spawnCoroutine);
-        }
+        // Killed first, so the respawn that its death schedules is cancelled too.
         if (_character != null)
         {
             _character.Kill();
+        }
+        if (_spawnCoroutine != null)
+        {
+            Timing.KillCoroutines(_spawnCoroutine);
         }
     }
 }

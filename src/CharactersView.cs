@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
@@ -19,6 +20,12 @@ public class CharactersView : com.RalleVel.Singleton<CharactersView>
     [SerializeField] Color _unselectedCharacterColor;
     Tweener _scaleTweener;
     Tweener _colorTweener;
+    Action<Character> _selectedCharacterKilled;
+
+    void OnDestroy()
+    {
+        Character.OnCharacterKilled -= _selectedCharacterKilled;
+    }
 
     public void ShineHearth()
     {
@@ -63,9 +70,10 @@ public class CharactersView : com.RalleVel.Singleton<CharactersView>
             }
         });
 
-        // A new listener is added on every selection and never removed; each one ignores other
-        // figures, and the this check stops work after the view is destroyed.
-        Character.OnCharacterKilled += (killedCharacter) =>
+        // Replaces the last selection's listener, and OnDestroy removes it; it ignores other
+        // figures.
+        Character.OnCharacterKilled -= _selectedCharacterKilled;
+        _selectedCharacterKilled = (killedCharacter) =>
         {
             if (this != null && character == killedCharacter)
             {
@@ -84,5 +92,6 @@ public class CharactersView : com.RalleVel.Singleton<CharactersView>
                 _selectedCharacter.gameObject.SetActive(false);
             }
         };
+        Character.OnCharacterKilled += _selectedCharacterKilled;
     }
 }

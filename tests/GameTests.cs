@@ -210,18 +210,13 @@ public class GameTests
     }
 
     [Fact]
-    public void GameOverCancelsThePendingSpawnsAndTakesNoMoreTaps()
+    public void GameOverCancelsThePendingSpawnsAndTheRespawns()
     {
         Scenes.Set(Love, "_maxBadConnections", 1);
         Host.Run(5.5f);
         Link(Pair((a, b) => !Partners(a, b)));
-        int ended = Object.FindObjectsOfType<Character>().Length - 2;
         Host.Run(16f);
-        Character[] respawned = Figures();
-        Assert.Equal(ended, respawned.Length);
-        Link((respawned[0], respawned[1]));
-        Assert.Equal(1, Love.CountGoodConnections + Love.CountBadConnections);
-        Assert.False(respawned[0].transform.Find("Shine").gameObject.activeSelf);
+        Assert.Empty(Object.FindObjectsOfType<Character>());
     }
 
     [Fact]
@@ -278,11 +273,13 @@ public class GameTests
         Assert.Equal(1, actions());
         (button, actions) = MenuButton(Button.ButtonMode.OnRepeat);
         button.OnPointerDown(null);
+        button.OnPointerUp(null);
+        button.OnPointerDown(null);
         Host.Run(1.02f);
-        Assert.Equal(6, actions());
+        Assert.Equal(7, actions());
         button.OnPointerUp(null);
         Host.Run(0.5f);
-        Assert.Equal(7, actions());
+        Assert.Equal(8, actions());
     }
 
     [Fact]

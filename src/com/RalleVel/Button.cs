@@ -72,6 +72,7 @@ namespace com.RalleVel
         private bool _pointerDown;
         private bool _pointerEnter;
         private bool _repeating;
+        private CoroutineHandle _repeatCoroutine;
 
         private void OnEnable()
         {
@@ -105,9 +106,13 @@ namespace com.RalleVel
                 }
                 else if (_mode == ButtonMode.OnRepeat)
                 {
-                    // The repeat start is not cancelled on release; StartRepeating checks the
-                    // pointer state when it fires instead.
-                    Timing.CallDelayed(_firstActionDelay, StartRepeating);
+                    // A new press cancels the last press's pending start or repeat; release does
+                    // not, StartRepeating checks the pointer state when it fires instead.
+                    if (_repeatCoroutine != null)
+                    {
+                        Timing.KillCoroutines(_repeatCoroutine);
+                    }
+                    _repeatCoroutine = Timing.CallDelayed(_firstActionDelay, StartRepeating);
                 }
 
                 // Set only on an interactable press, so enter, exit and up ignore presses that
@@ -163,7 +168,7 @@ namespace com.RalleVel
             {
                 _repeating = true;
                 _action.Invoke();
-                Timing.CallDelayed(_repeatActionRate, CallRepeatingAction);
+                _repeatCoroutine = Timing.CallDelayed(_repeatActionRate, CallRepeatingAction);
             }
         }
 
@@ -180,7 +185,7 @@ namespace com.RalleVel
             if (_pointerEnter && _repeating)
             {
                 _action.Invoke();
-                Timing.CallDelayed(_repeatActionRate, CallRepeatingAction);
+                _repeatCoroutine = Timing.CallDelayed(_repeatActionRate, CallRepeatingAction);
             }
         }
 
@@ -188,11 +193,11 @@ namespace com.RalleVel
         {
             if (_scaleDuration > 0f)
             {
-                _scaleObject.DOScale((Vector3)_pressedScale, _scaleDuration);
+                _scaleObject.DOScale(new Vector3(_pressedScale.x, _pressedScale.y, 1f), _scaleDuration);
             }
             else
             {
-                _scaleObject.localScale = _pressedScale;
+                _scaleObject.localScale = new Vector3(_pressedScale.x, _pressedScale.y, 1f);
             }
 
             // Multiplies channel by channel, so with white normal the pressed tint is used as is.
@@ -207,11 +212,11 @@ namespace com.RalleVel
         {
             if (_scaleDuration > 0f)
             {
-                _scaleObject.DOScale(Vector2.one, _scaleDuration);
+                _scaleObject.DOScale(new Vector3(1f, 1f, 1f), _scaleDuration);
             }
             else
             {
-                _scaleObject.localScale = Vector2.one;
+                _scaleObject.localScale = new Vector3(1f, 1f, 1f);
             }
 
             if (_interactable)
