@@ -15,8 +15,8 @@ public class CharacterSpawnManager : com.RalleVel.Singleton<CharacterSpawnManage
     void Start()
     {
         _characterSpawners = new CharacterSpawner[_width, _height];
-        // Integer division: width 5 gives -2 + 0.5 = -1.5, so odd grids are centred on x = 0 and
-        // even ones sit half a cell off.
+        // Integer division: width 5 gives -2 + 0.5 = -1.5, so even grids are centred on x = 0 and
+        // odd ones sit half a cell off.
         float x0 = -_width / 2 + 0.5f;
         float y0 = -_height / 2 + 0.2f;
 
